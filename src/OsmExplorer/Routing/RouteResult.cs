@@ -65,7 +65,7 @@ namespace OsmExplorer.Routing
 
         /// <summary>
         /// Builds the totals, the path and the directions from the pieces of each leg; consecutive
-        /// pieces of one road make one direction.
+        /// pieces of one road make one direction, but for a U-turn.
         /// </summary>
         internal RouteResult(LatLon start, LatLon end, List<List<RoutePiece>> legs)
         {
@@ -83,7 +83,7 @@ namespace OsmExplorer.Routing
                 {
                     string name = piece.Link.Name;
                     MovementType movement = road == null ? MovementType.Depart : Turn(heading, piece.Heading);
-                    if (road == null || name != road || newLeg)
+                    if (road == null || name != road || newLeg || movement == MovementType.UTurn)
                         Directions.Add(new Direction(movement, Message(movement) + name, new Distance(meters), TimeSpan.FromSeconds(seconds)));
                     road = name;
                     heading = piece.Heading;

@@ -197,87 +197,80 @@ namespace OsmExplorer.Routing
         }
 
         /// <summary>
-        /// Dijkstra's search from one stop to the next. Where arrivedForward is given, leaving
-        /// along the stop's link against it is a U-turn and costs UTurnPenalty. Null where no path
-        /// exists for this vehicle.
+        /// Dijkstra's search from one stop to the next over the pieces of the links, so that
+        /// turning back along the link just travelled can be told. With AvoidUTurns that costs
+        /// UTurnPenalty, and so does leaving the first stop against arrivedForward, the way the
+        /// route came in. Null where no path exists for this vehicle.
         /// </summary>
         private List<RoutePiece> FindLeg(Dictionary<long, List<RoutePiece>> graph, RouteStop from, RouteStop to, bool? arrivedForward)
         {
-            var best = new Dictionary<long, double>();
-            var previous = new Dictionary<long, RoutePiece>();
-            var queue = new SortedSet<Tuple<double, long>>();
-            var departures = new List<RoutePiece>();
-            Action<RoutePiece, double> reach = (piece, cost) =>
+            var best = new Dictionary<RoutePiece, double>();
+            var previous = new Dictionary<RoutePiece, RoutePiece>();
+            var ids = new Dictionary<RoutePiece, int>();
+            var queue = new SortedSet<Tuple<double, int>>();
+            var states = new List<RoutePiece>();
+            Action<RoutePiece, RoutePiece, double> reach = (piece, before, cost) =>
             {
                 double known;
-                if (!double.IsInfinity(cost) && (!best.TryGetValue(piece.EndNode, out known) || cost < known))
+                if (double.IsInfinity(cost) || (best.TryGetValue(piece, out known) && known <= cost))
+                    return;
+                int id;
+                if (ids.TryGetValue(piece, out id))
+                    queue.Remove(Tuple.Create(known, id));
+                else
                 {
-                    if (best.ContainsKey(piece.EndNode))
-                        queue.Remove(Tuple.Create(known, piece.EndNode));
-                    best[piece.EndNode] = cost;
-                    previous[piece.EndNode] = piece;
-                    queue.Add(Tuple.Create(cost, piece.EndNode));
+                    ids[piece] = id = states.Count;
+                    states.Add(piece);
                 }
+                best[piece] = cost;
+                previous[piece] = before;
+                queue.Add(Tuple.Create(cost, id));
             };
 
             // Leave the first stop either way along its link, and end at the next stop, coming in
             // from either end of its link or, on the same link, directly.
-            RoutePiece shortcut = null;
-            double shortcutCost = double.PositiveInfinity;
+            var arrivals = new List<RoutePiece>();
+            var finals = new List<RoutePiece>();
             foreach (bool forward in new[] { true, false })
             {
+                if (to.Link.DirectionOfTravel != (forward ? TravelDirection.Backward : TravelDirection.Forward))
+                    arrivals.Add(new RoutePiece(to.Link, forward, forward ? 0 : 1, to.Fraction));
                 if (from.Link.DirectionOfTravel == (forward ? TravelDirection.Backward : TravelDirection.Forward))
                     continue;
                 double penalty = arrivedForward.HasValue && arrivedForward.Value != forward ? UTurnPenalty : 0;
                 var departure = new RoutePiece(from.Link, forward, from.Fraction, forward ? 1 : 0);
-                departures.Add(departure);
-                reach(departure, Cost(departure) + penalty);
+                reach(departure, null, Cost(departure) + penalty);
                 if (from.Link.LinkId == to.Link.LinkId && (to.Fraction >= from.Fraction) == forward)
                 {
                     var direct = new RoutePiece(from.Link, forward, from.Fraction, to.Fraction);
-                    if (Cost(direct) + penalty < shortcutCost)
-                    {
-                        shortcut = direct;
-                        shortcutCost = Cost(direct) + penalty;
-                    }
+                    finals.Add(direct);
+                    reach(direct, null, Cost(direct) + penalty);
                 }
             }
+            finals.AddRange(arrivals);
 
             while (queue.Count > 0)
             {
-                Tuple<double, long> next = queue.Min;
+                Tuple<double, int> next = queue.Min;
                 queue.Remove(next);
-                List<RoutePiece> pieces;
-                if (graph.TryGetValue(next.Item2, out pieces))
+                RoutePiece piece = states[next.Item2];
+                if (finals.Contains(piece))
                 {
-                    foreach (RoutePiece piece in pieces)
-                        reach(piece, next.Item1 + Cost(piece));
-                }
-            }
-
-            RoutePiece arrival = null;
-            double arrivalCost = shortcutCost;
-            foreach (bool forward in new[] { true, false })
-            {
-                var last = new RoutePiece(to.Link, forward, forward ? 0 : 1, to.Fraction);
-                double reached;
-                if (to.Link.DirectionOfTravel != (forward ? TravelDirection.Backward : TravelDirection.Forward)
-                    && best.TryGetValue(last.StartNode, out reached) && reached + Cost(last) < arrivalCost)
-                {
-                    arrival = last;
-                    arrivalCost = reached + Cost(last);
-                }
-            }
-            if (arrival == null)
-                return shortcut == null ? null : new List<RoutePiece> { shortcut };
-
-            var path = new List<RoutePiece> { arrival };
-            for (RoutePiece piece = previous[arrival.StartNode]; ; piece = previous[piece.StartNode])
-            {
-                path.Insert(0, piece);
-                if (departures.Contains(piece))
+                    var path = new List<RoutePiece>();
+                    for (; piece != null; piece = previous[piece])
+                        path.Insert(0, piece);
                     return path;
+                }
+
+                List<RoutePiece> onward;
+                graph.TryGetValue(piece.EndNode, out onward);
+                foreach (RoutePiece after in (onward ?? new List<RoutePiece>()).Concat(arrivals.Where(a => a.StartNode == piece.EndNode)))
+                {
+                    double turn = AvoidUTurns && after.Link.LinkId == piece.Link.LinkId ? UTurnPenalty : 0;
+                    reach(after, piece, next.Item1 + Cost(after) + turn);
+                }
             }
+            return null;
         }
 
         /// <summary>
