@@ -55,7 +55,7 @@ namespace OsmExplorer.Components
         private int m_ZoomLevel;
         private LatLon m_Center;
         private Point m_DragStart;
-        private PointF m_DragCenter;
+        private (double X, double Y) m_DragCenter;
 
         public event EventHandler<ViewChangedEventArgs> ViewChanged;
 
@@ -117,7 +117,7 @@ namespace OsmExplorer.Components
             int tileZoom = Math.Max(0, Math.Min(MaxTileZoom, (int)Math.Round(Math.Log(WorldSize / TileSize, 2))));
             int tileCount = 1 << tileZoom;
             double tileSize = WorldSize / tileCount;
-            PointF center = ToWorld(m_Center);
+            (double X, double Y) center = ToWorld(m_Center);
             double left = center.X - Width / 2.0, top = center.Y - Height / 2.0;
             for (int y = Math.Max(0, (int)Math.Floor(top / tileSize)); y < tileCount && y * tileSize < top + Height; y++)
             {
@@ -185,11 +185,10 @@ namespace OsmExplorer.Components
                 BeginInvoke((Action)Invalidate);
         }
 
-        private PointF ToWorld(LatLon p)
+        private (double X, double Y) ToWorld(LatLon p)
         {
             double sinLat = Math.Sin(p.Latitude * Math.PI / 180);
-            return new PointF((float)((p.Longitude + 180) / 360 * WorldSize),
-                              (float)((0.5 - Math.Log((1 + sinLat) / (1 - sinLat)) / (4 * Math.PI)) * WorldSize));
+            return ((p.Longitude + 180) / 360 * WorldSize, (0.5 - Math.Log((1 + sinLat) / (1 - sinLat)) / (4 * Math.PI)) * WorldSize);
         }
 
         private LatLon FromWorld(double x, double y)
@@ -200,13 +199,13 @@ namespace OsmExplorer.Components
 
         private PointF ToScreen(LatLon p)
         {
-            PointF world = ToWorld(p), center = ToWorld(m_Center);
-            return new PointF(world.X - center.X + Width / 2f, world.Y - center.Y + Height / 2f);
+            (double X, double Y) world = ToWorld(p), center = ToWorld(m_Center);
+            return new PointF((float)(world.X - center.X + Width / 2.0), (float)(world.Y - center.Y + Height / 2.0));
         }
 
         private LatLon ToLatLon(Point p)
         {
-            PointF center = ToWorld(m_Center);
+            (double X, double Y) center = ToWorld(m_Center);
             return FromWorld(center.X + p.X - Width / 2.0, center.Y + p.Y - Height / 2.0);
         }
 
