@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Configuration;
 using System.Drawing;
 using System.IO;
@@ -49,7 +50,7 @@ namespace OsmExplorer.Components
         private static readonly double[] s_ZoomScales = Enumerable.Range(0, 67).Select(i => TileSize * Math.Pow(2, i * 0.3)).ToArray();
         private static readonly Pen HighlightPen = new Pen(Color.Gold, 4);
 
-        public List<IRenderable> renderCollection = new List<IRenderable>();
+        public RenderCollection renderCollection;
 
         private TileManager m_Manager;
         private int m_ZoomLevel;
@@ -64,6 +65,7 @@ namespace OsmExplorer.Components
         public MapExplorer()
         {
             DoubleBuffered = true;
+            renderCollection = new RenderCollection(this);
             Manager = new TileManager(TileType.MapQuest);
             BoundingBox extent = DataRepository.WrappingBox;
             renderCollection.Add(extent);
@@ -207,6 +209,43 @@ namespace OsmExplorer.Components
         {
             (double X, double Y) center = ToWorld(m_Center);
             return FromWorld(center.X + p.X - Width / 2.0, center.Y + p.Y - Height / 2.0);
+        }
+
+        /// <summary>
+        /// What is drawn over the tiles; the map redraws itself whenever it changes.
+        /// </summary>
+        public class RenderCollection : Collection<IRenderable>
+        {
+            private readonly Control m_Owner;
+
+            internal RenderCollection(Control owner)
+            {
+                m_Owner = owner;
+            }
+
+            protected override void InsertItem(int index, IRenderable item)
+            {
+                base.InsertItem(index, item);
+                Redraw();
+            }
+
+            protected override void RemoveItem(int index)
+            {
+                base.RemoveItem(index);
+                Redraw();
+            }
+
+            protected override void ClearItems()
+            {
+                base.ClearItems();
+                Redraw();
+            }
+
+            private void Redraw()
+            {
+                if (m_Owner.IsHandleCreated)
+                    m_Owner.BeginInvoke((Action)m_Owner.Invalidate);
+            }
         }
 
         /// <summary>
