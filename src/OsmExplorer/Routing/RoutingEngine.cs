@@ -161,9 +161,9 @@ namespace OsmExplorer.Routing
             {
                 foreach (RoadLink link in SpatialQuery.QueryLinks(box, QueryMode.Regular))
                 {
-                    if (link.DirectionOfTravel != TravelDirection.Backward)
+                    if (link.Allows(true))
                         AddPiece(graph, new RoutePiece(link, true, 0, 1));
-                    if (link.DirectionOfTravel != TravelDirection.Forward)
+                    if (link.Allows(false))
                         AddPiece(graph, new RoutePiece(link, false, 1, 0));
                 }
             }
@@ -233,9 +233,9 @@ namespace OsmExplorer.Routing
             var finals = new List<RoutePiece>();
             foreach (bool forward in new[] { true, false })
             {
-                if (to.Link.DirectionOfTravel != (forward ? TravelDirection.Backward : TravelDirection.Forward))
+                if (to.Link.Allows(forward))
                     arrivals.Add(new RoutePiece(to.Link, forward, forward ? 0 : 1, to.Fraction));
-                if (from.Link.DirectionOfTravel == (forward ? TravelDirection.Backward : TravelDirection.Forward))
+                if (!from.Link.Allows(forward))
                     continue;
                 double penalty = arrivedForward.HasValue && arrivedForward.Value != forward ? UTurnPenalty : 0;
                 var departure = new RoutePiece(from.Link, forward, from.Fraction, forward ? 1 : 0);

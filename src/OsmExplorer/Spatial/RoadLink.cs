@@ -74,6 +74,14 @@ namespace OsmExplorer.Spatial
         }
 
         /// <summary>
+        /// Whether the link may be travelled forward (from FirstPoint to LastPoint) or backward.
+        /// </summary>
+        internal bool Allows(bool forward)
+        {
+            return DirectionOfTravel != (forward ? TravelDirection.Backward : TravelDirection.Forward);
+        }
+
+        /// <summary>
         /// Meters from p to the nearest point of the link; fraction tells where that point lies,
         /// 0 at FirstPoint and 1 at LastPoint.
         /// </summary>
