@@ -748,9 +748,11 @@ namespace MapDemo
             // A new calculation starts only when the worker is idle. Clicks made during a running
             // calculation start nothing.
             if (!RouteWorker.IsBusy)
+            {
                 RouteWorker.RunWorkerAsync(new object[2] { VehicleType.Auto, false });
-            // This message is shown in the label once the worker completes.
-            m_RouteMessage = "Auto is the least-restricted mode. Fastest \r routes will favor freeways and major roads. \rShortest routes will generally be unrestricted but will \rstill favor major roads over minor ones.";
+                // This message is shown in the label once the worker completes.
+                m_RouteMessage = "Auto is the least-restricted mode. Fastest \r routes will favor freeways and major roads. \rShortest routes will generally be unrestricted but will \rstill favor major roads over minor ones.";
+            }
         }
 
         private void RouteTruck1_Click(object sender, EventArgs e)
@@ -763,8 +765,10 @@ namespace MapDemo
             }
 
             if (!RouteWorker.IsBusy)
+            {
                 RouteWorker.RunWorkerAsync(new object[2] { VehicleType.Delivery, false });
-            m_RouteMessage = "Delivery truck routes will avoid areas where \rdelivery trucks are specifically prohibited.";
+                m_RouteMessage = "Delivery truck routes will avoid areas where \rdelivery trucks are specifically prohibited.";
+            }
         }
 
         private void RouteTruck2_Click(object sender, EventArgs e)
@@ -777,8 +781,10 @@ namespace MapDemo
             }
 
             if (!RouteWorker.IsBusy)
+            {
                 RouteWorker.RunWorkerAsync(new object[2] { VehicleType.Truck, false });
-            m_RouteMessage = "Tractor-trailer/semi-truck routes will avoid areas where \r trucks are specifically prohibited as well as avoid making u-turns \rwherever possible. ";
+                m_RouteMessage = "Tractor-trailer/semi-truck routes will avoid areas where \r trucks are specifically prohibited as well as avoid making u-turns \rwherever possible. ";
+            }
         }
 
         private void RouteHazmat_Click(object sender, EventArgs e)
@@ -791,8 +797,10 @@ namespace MapDemo
             }
 
             if (!RouteWorker.IsBusy)
+            {
                 RouteWorker.RunWorkerAsync(new object[2] { VehicleType.Hazmat, false });
-            m_RouteMessage = "Hazmat routes will avoid any area where Hazmat vehicles \r are specifically prohibited as well as tunnels. ";
+                m_RouteMessage = "Hazmat routes will avoid any area where Hazmat vehicles \r are specifically prohibited as well as tunnels. ";
+            }
         }
 
         private void RouteScooter_Click(object sender, EventArgs e)
@@ -805,16 +813,23 @@ namespace MapDemo
             }
 
             if (!RouteWorker.IsBusy)
+            {
                 RouteWorker.RunWorkerAsync(new object[2] { VehicleType.Scooter, false });
-            m_RouteMessage = "Scooter/moped routes will avoid freeways/motorways, and to \r a lesser extent primary-class roads. Overall routing will avoid roads \rwhere slow traffic is prohibited and prefer lower-traffic roads. ";
+                m_RouteMessage = "Scooter/moped routes will avoid freeways/motorways, and to \r a lesser extent primary-class roads. Overall routing will avoid roads \rwhere slow traffic is prohibited and prefer lower-traffic roads. ";
+            }
         }
 
         #endregion
 
         private void RouteWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            mapExplorer.renderCollection.Remove(m_Results);
-            mapExplorer.renderCollection.Remove(m_ResultMatrix);
+            // The render collection and the engine's options belong to the UI thread, which paints
+            // and edits them, so the worker changes them there and only calculates here.
+            Invoke((MethodInvoker)delegate
+            {
+                mapExplorer.renderCollection.Remove(m_Results);
+                mapExplorer.renderCollection.Remove(m_ResultMatrix);
+            });
 
             // Argument = object[2] => {VehicleType, bool IsNeedsMatrix}
             VehicleType vType = (VehicleType)((object[])(e.Argument))[0];
@@ -825,10 +840,13 @@ namespace MapDemo
 
             try
             {
-                m_RouteEngine.vehicleType = vType;
-                // Semi-trucks force U-turn avoidance in the engine, whatever the checkbox says.
-                if (vType == VehicleType.Truck)
-                    m_RouteEngine.AvoidUTurns = true;
+                Invoke((MethodInvoker)delegate
+                {
+                    m_RouteEngine.vehicleType = vType;
+                    // Semi-trucks force U-turn avoidance, whatever the checkbox says. Every other
+                    // vehicle follows the checkbox.
+                    m_RouteEngine.AvoidUTurns = vType == VehicleType.Truck || cbUturn.Checked;
+                });
 
                 if (matrix)
                 {
@@ -852,9 +870,9 @@ namespace MapDemo
         private void RouteWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // result = object[] { bool matrix, RouteResult / RouteResultMatrix}
-            object[] res = e.Result as object[];
-            // Result stays null when routing threw. In that case nothing is drawn and no result
-            // window opens.
+            // Result is not read when the worker threw, and stays null when routing failed. In
+            // either case nothing is drawn and no result window opens.
+            object[] res = e.Error == null ? e.Result as object[] : null;
             if (res != null)
             {
                 bool matrix = (bool)res[0];

@@ -10,6 +10,10 @@ namespace MapDemo
 {
     public partial class RouteResultsWindow : Form
     {
+        // The two weights of the direction rows, shared by every row of every window.
+        private static readonly Font BoldFont = new Font("Arial", 9, FontStyle.Bold);
+        private static readonly Font RegularFont = new Font("Arial", 9, FontStyle.Regular);
+
         /// <summary>
         /// Fills one three-column grid with a stats block, a blank row, a heading row and then one
         /// row per direction. Stats rows fill only the first two cells.
@@ -170,9 +174,9 @@ namespace MapDemo
 
                 // Bold the arrival and departure rows...
                 if ( direction.IsArrival || direction.IsDeparture )
-                    newRow.DefaultCellStyle.Font = new Font("Arial", 9, FontStyle.Bold );
+                    newRow.DefaultCellStyle.Font = BoldFont;
                 else
-                    newRow.DefaultCellStyle.Font = new Font("Arial", 9, FontStyle.Regular );
+                    newRow.DefaultCellStyle.Font = RegularFont;
 
                 this.RouteResultTable.Rows.Add(newRow);
             }

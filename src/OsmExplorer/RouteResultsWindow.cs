@@ -18,6 +18,9 @@ namespace OsmExplorer
         private DataGridViewTextBoxColumn Column2;
         private DataGridViewTextBoxColumn Column3;
         private IContainer components = null;
+        // The two weights of the direction rows, shared by every row of every window.
+        private static readonly Font BoldFont = new Font("Arial", 9, FontStyle.Bold);
+        private static readonly Font RegularFont = new Font("Arial", 9, FontStyle.Regular);
 
         /// <summary>
         /// Rows are added in display order: stats block, a blank spacer row, then the directions
@@ -97,10 +100,10 @@ namespace OsmExplorer
                 // Only left and right turns are bold. Every other movement type is regular weight.
                 if (direction.Movement == MovementType.Right || direction.Movement == MovementType.Left)
                 {
-                    row.DefaultCellStyle.Font = new Font("Arial", 9, FontStyle.Bold);
+                    row.DefaultCellStyle.Font = BoldFont;
                 }
                 else
-                    row.DefaultCellStyle.Font = new Font("Arial", 9, FontStyle.Regular);
+                    row.DefaultCellStyle.Font = RegularFont;
                 this.RouteResultTable.Rows.Add(row);
             }
         }

@@ -1,6 +1,9 @@
 using System;
+using System.ComponentModel;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using MapDemo;
 using OsmExplorer.Exceptions;
 using OsmExplorer.Routing;
 using OsmExplorer.Spatial;
@@ -93,6 +96,37 @@ namespace OsmExplorer.Tests
             Assert.Equal(852, turning.TravelDistance.Meters, 0);
             Assert.Equal("Depart on Elm Street | Arrive at stop 1 | Continue onto Elm Street | Turn left onto 3rd Street | Turn left onto Oak Street | Turn left onto 2nd Street | Turn right onto Elm Street | Arrive at destination", Roads(avoiding));
             Assert.Equal(2389, avoiding.TravelDistance.Meters, 0);
+        }
+
+        /// <summary>
+        /// Right-clicks the program's map at point and runs the menu item's handler.
+        /// </summary>
+        private static void Click(MainForm form, string handler, LatLon point)
+        {
+            typeof(MainForm).GetField("m_CursorPosition", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, point);
+            typeof(MainForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+            var worker = (BackgroundWorker)typeof(MainForm).GetField("RouteWorker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            while (worker.IsBusy)
+                Application.DoEvents();
+        }
+
+        [Fact]
+        public void TheProgramAvoidsUTurnsForSemiTrucksAndOtherwiseAsTheCheckboxSays()
+        {
+            using (var form = new MainForm())
+            {
+                form.Show();
+                Click(form, "SetStart_Click", SampleNetwork.At(2, 0.3));
+                Click(form, "SetEnd_Click", SampleNetwork.At(2, 0.7));
+                Click(form, "AddStop_Click", SampleNetwork.At(2, 1.5));
+                FieldInfo results = typeof(MainForm).GetField("m_Results", BindingFlags.NonPublic | BindingFlags.Instance);
+
+                Click(form, "RouteTruck2_Click", SampleNetwork.At(3, 3));
+                Assert.Equal(2389, ((RouteResult)results.GetValue(form)).TravelDistance.Meters, 0);
+                Click(form, "RouteAuto_Click", SampleNetwork.At(3, 3));
+                Assert.Equal(852, ((RouteResult)results.GetValue(form)).TravelDistance.Meters, 0);
+                Click(form, "ClearRenderCollection_Click", SampleNetwork.At(3, 3));
+            }
         }
 
         [Fact]
