@@ -391,9 +391,9 @@ namespace MapDemo
                 // actions need an unhighlighted right-click.
                 if (mapExplorer.HighlightedCoordinate != null)
                 {
-                    MenuItem delRState = new MenuItem("Delete RouteStop");
-                    delRState.Click += DeleteRouteStop_Click;
-                    m_menu.MenuItems.Add(delRState);
+                    MenuItem deleteStop = new MenuItem("Delete RouteStop");
+                    deleteStop.Click += DeleteRouteStop_Click;
+                    m_menu.MenuItems.Add(deleteStop);
                 }
                 else
                 {
@@ -409,9 +409,9 @@ namespace MapDemo
                     addStop.Click += new EventHandler(AddStop_Click);
                     m_menu.MenuItems.Add(addStop);
 
-                    MenuItem cState = new MenuItem("Clear RouteStops");
-                    cState.Click += ClearStops_Click;
-                    m_menu.MenuItems.Add(cState);
+                    MenuItem clearStops = new MenuItem("Clear RouteStops");
+                    clearStops.Click += ClearStops_Click;
+                    m_menu.MenuItems.Add(clearStops);
 
                     MenuItem link = new MenuItem("Query Link");
                     link.Click += QueryLink_Click;
