@@ -495,7 +495,7 @@ namespace MapDemo
             // Inverse of the zoom-to-slider mapping. For example, slider -12 gives 67 / 20 * (-12
             // + 20) = 26.8, which truncates to zoom 26. Truncation in both directions means one
             // round trip can shift the level by one.
-            mapExplorer.ZoomLevel = (int)(67 / ((decimal)(-trackBar1.Minimum)) * ((decimal)trackBar1.Value - (decimal)trackBar1.Minimum));
+            mapExplorer.ZoomLevel = (int)(67 / ((decimal)(-trackBar1.Minimum)) * (trackBar1.Value - trackBar1.Minimum));
             mapExplorer.Invalidate();
         }
 
@@ -566,19 +566,12 @@ namespace MapDemo
                 linkQuery.Visible = false;
             }
 
-            // The cursor position is captured once so that the query and the render use the same
-            // point.
-            LatLon cursorLoc = m_CursorPosition;
-
-            // creates the query bounding box
-            BoundingBox box = new BoundingBox(cursorLoc, 0.01);
-
             // remove the last queried link
             mapExplorer.renderCollection.Remove(m_QueriedLink);
             try
             {
                 // query and rerender the link
-                m_QueriedLink = SpatialQuery.QueryLink(cursorLoc);
+                m_QueriedLink = SpatialQuery.QueryLink(m_CursorPosition);
                 // The previous link was removed above, so only the latest queried link is drawn.
                 mapExplorer.renderCollection.Add(m_QueriedLink);
 
@@ -595,7 +588,6 @@ namespace MapDemo
         // queries all links within some range of the position on which the user right-clicked
         private void QueryBox_Click(object sender, EventArgs e)
         {
-            LatLon cursorLoc;
             if (m_BoxLinks != null)
             {
                 // The previous box and its links are cleared first, so repeated queries do not
@@ -604,10 +596,8 @@ namespace MapDemo
                 mapExplorer.renderCollection.Remove(m_Box);
             }
 
-            // get position
-            cursorLoc = m_CursorPosition;
-            // create bounding box
-            m_Box = new BoundingBox(cursorLoc, 0.01);
+            // create bounding box around the position
+            m_Box = new BoundingBox(m_CursorPosition, 0.01);
             try
             {
                 // fine database and get links within box
