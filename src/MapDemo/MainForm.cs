@@ -317,7 +317,7 @@ namespace MapDemo
         private List<RoadLink> m_BoxLinks;
         private BoundingBox m_Box;
 
-        private RouteResultsWindow ResultWindow; // if the user wants to dispaly the "turn-by-turn" instructions
+        private RouteResultsWindow ResultWindow; // if the user wants to display the "turn-by-turn" instructions
         private RouteResult m_Results;
         private RouteResultMatrix m_ResultMatrix;
         private List<RouteStop> m_RouteStops;
@@ -600,7 +600,7 @@ namespace MapDemo
             m_Box = new BoundingBox(m_CursorPosition, 0.01);
             try
             {
-                // fine database and get links within box
+                // find the links within the box in the database
                 m_BoxLinks = SpatialQuery.QueryLinks(m_Box, QueryMode.Regular).ToList();
                 
                 // update display
